@@ -20,8 +20,7 @@ namespace KNmPcresWCF
 
         static void Main(string[] args)
         {
-            Abrir(int.Parse(args[0]));
-            Console.WriteLine("KNmPcresWCF atiende en net.tcp://localhost:" + args[0] + "/KNmPcresWCF");
+            Console.WriteLine("KNmPcresWCF atiende en " + Abrir(int.Parse(args[0])).Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 
@@ -43,11 +42,17 @@ namespace KNmPcresWCF
             return pValor == null ? "null" : pValor.ToString();
         }
 
-        // Escribe la operacion y lo recibido; rechaza la llamada si la sesion no ha iniciado
-        private void Registrar(string pStOperacion, params object[] pValores)
+        // Escribe la operacion y lo recibido
+        private static void Escribir(string pStOperacion, params object[] pValores)
         {
             Console.WriteLine(pStOperacion + ": " + string.Join(", ", pValores.Select(Formatear)));
-            if (g_usuario == null && pStOperacion != "ProgramLogin" && pStOperacion != "BuscarFechaServidor")
+        }
+
+        // Escribe la llamada y la rechaza si la sesion no ha iniciado
+        private void Registrar(string pStOperacion, params object[] pValores)
+        {
+            Escribir(pStOperacion, pValores);
+            if (g_usuario == null)
                 throw new FaultException("La sesion no ha iniciado: " + pStOperacion + " requiere ProgramLogin");
         }
 
@@ -107,7 +112,7 @@ namespace KNmPcresWCF
         #region IKNmPcres
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Registrar("ProgramLogin", new object[] { pDataIN });
+            Escribir("ProgramLogin", new object[] { pDataIN });
             string usuario = Convert.ToString(pDataIN[0]);
             pDataOUT = new object[0];
             pStError = "";
@@ -130,7 +135,7 @@ namespace KNmPcresWCF
 
         public DateTime BuscarFechaServidor()
         {
-            Registrar("BuscarFechaServidor");
+            Escribir("BuscarFechaServidor");
             return DateTime.Now;
         }
 
