@@ -69,6 +69,9 @@ namespace KNmPcresBD.Tests
                 vacio.Set_Appserver("localhost", g_puerto.ToString());
                 Assert.Equal(1, vacio.ProgramLogin(new object[] { "", "clave" }, out dataOut, out error));
                 Assert.Equal("El usuario esta vacio", error);
+
+                PierdeSesion();
+                Assert.Equal(1, knm.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
             }
         }
 
