@@ -416,9 +416,7 @@ namespace KNmPcresBD
             {
                 object[] data_in = (object[])pDataIN;
 
-                int c = com.GenerarRMT(data_in);
-
-                return c;
+                return com.GenerarRMT(data_in);
             }
             catch (System.ServiceModel.FaultException e)
             {
