@@ -92,14 +92,14 @@ namespace KNmPcresBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object result = (com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref myParams, ref OwnerData));
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref myParams, ref OwnerData);
                 Params = "";
 	  	        return result;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object result = (com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref myParams, ref OwnerData));
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref myParams, ref OwnerData);
                 Params = "";
                 return result;
             }
